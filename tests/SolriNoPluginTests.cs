@@ -63,6 +63,7 @@ namespace SolriNo.Tests
         public void OnlyTheFirstPersonHandsAreScaled()
         {
             Start("[Visuals]\nFirstPersonHandScale = 0.1", Model);
+            // A second body shows that the prefab kept scale 1.
             PutOn("SolriNo");
             BodyReplacementBase body = PutOn("SolriNo");
             Assert.Equal(new[] { 0.2f, 0.2f, 1f }, new[] { Scale(body.replacementViewModel, "hand.L"),
